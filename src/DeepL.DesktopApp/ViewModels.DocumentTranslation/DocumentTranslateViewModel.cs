@@ -375,7 +375,7 @@ namespace DeepL.ViewModels.DocumentTranslation
                         userSelectedFolder = displayWritableFolderDialog.Show(IDisplayWritableFolderDialog.AskFirst.No, userSelectedFolder);
                         if (! string.IsNullOrEmpty(userSelectedFolder))
                         {
-                            userPreferencesHandling.DocTransLastSelectedFolder = userSelectedFolder;
+                            userPreferencesHandling.DocTransSaveFolder = userSelectedFolder;
                             userPreferencesHandling.DocTransSaveFolderStrategy = DocTransSaveFolderStrategy.AskOnlyNecessary;
                         }
                     }

@@ -222,7 +222,7 @@ namespace DeepL.ViewModels.DocumentTranslation
 
 		private void UpdateStates(bool isUserLoggedIn)
 		{
-			DetailedErrorCode = document.Status.Status == Status.Error
+			DetailedErrorCode = document.Status.Status == Models.DocumentTranslation.Status.Error
 				? TryParseDetailedErrorCodeNumber(document.Status.DocumentError?.DetailedErrorCode ?? string.Empty)
 				: null;
 
@@ -238,15 +238,15 @@ namespace DeepL.ViewModels.DocumentTranslation
 			IsFileTooBigForUploadForFreeUserError =
 				!isUserLoggedIn &&
 				document.GetSizeBytes() < MaxAllowedFileSizeMiBForPro * 1024 * 1024 &&
-				document.Status.Status == Status.Error &&
+				document.Status.Status == Models.DocumentTranslation.Status.Error &&
 				document.Status.DocumentError?.Kind == DocumentErrorKind.FileTooLarge;
 
 			IsTooManyCharactersForFreeUserError =
 				!isUserLoggedIn &&
-				document.Status.Status == Status.Error &&
+				document.Status.Status == Models.DocumentTranslation.Status.Error &&
 				document.Status.DocumentError?.Kind == DocumentErrorKind.TranslationTooManyCharacters;
 
-			IsInvalidTermbaseError = document.Status.Status == Status.Error &&
+			IsInvalidTermbaseError = document.Status.Status == Models.DocumentTranslation.Status.Error &&
 				document.Status.DocumentError?.Kind is
 					DocumentErrorKind.InvalidGlossary or
 					DocumentErrorKind.TranslationUnknownGlossary;

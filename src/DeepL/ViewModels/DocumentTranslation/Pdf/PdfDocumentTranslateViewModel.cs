@@ -36,6 +36,29 @@ namespace DeepL.ViewModels.DocumentTranslation.Pdf
         }
         public bool IsLoggedIn => loginFacade.CurrentUser.IsLoggedIn;
 
+        public PdfDocumentTranslateViewModel(
+            ILoginFacade loginFacade,
+            IDisplayPdfNotice displayPdfNotice,
+            IPdfApprovalService pdfApprovalService,
+            IDocumentTranslate documentTranslate,
+            ILogger logger,
+            IEventPublisher eventPublisher,
+            IDisplayExternalSites displayExternalSites)
+        {
+            this.loginFacade = loginFacade;
+            this.displayPdfNotice = displayPdfNotice;
+            this.pdfApprovalService = pdfApprovalService;
+            this.documentTranslate = documentTranslate;
+            this.logger = logger;
+            this.eventPublisher = eventPublisher;
+            this.displayExternalSites = displayExternalSites;
+
+            ShowPrivacyPolicyCommand = new SimpleCommand(displayExternalSites.ShowPrivacyPolicy);
+            ShowTranslationSettingsCommand = new SimpleCommand(displayExternalSites.ShowTranslationSettings);
+
+            loginFacade.ObserveUserChanges.Subscribe(OnCurrentUserChanged);
+        }
+
         public async Task<AskForConfirmationResult> AskUserForDataPrivacyConfirm()
         {
             if (!IsLoggedIn)

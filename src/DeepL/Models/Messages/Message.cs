@@ -1,0 +1,4 @@
+namespace DeepL.Models.Messages
+{
+    public abstract record Message;
+}

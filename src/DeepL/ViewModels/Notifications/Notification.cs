@@ -1,0 +1,4 @@
+namespace DeepL.ViewModels.Notifications
+{
+    public sealed record Notification(string Text);
+}
