@@ -24,6 +24,8 @@ namespace DeepL.Tests
 
         public Page(string folder = null)
         {
+            // The test runner's context posts to the thread pool: the page's main thread is the test's own.
+            SynchronizationContext.SetSynchronizationContext(null);
             Folder = folder ?? Directory.CreateTempSubdirectory().FullName;
             var builder = new ContainerBuilder();
             builder.RegisterModule(new DocumentTranslationModule { DataFolder = Path.Combine(Folder, "data") });
