@@ -1,8 +1,6 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Threading;
+using System.Collections.ObjectModel;
 using Autofac;
+using DeepL.Models.Account;
 using DeepL.Stubs;
 using DeepL.Utilities.Events;
 using DeepL.ViewModels.DocumentTranslation;
@@ -11,7 +9,7 @@ using Xunit;
 
 namespace DeepL.Tests
 {
-    // The page as the desktop app builds it: the module and the stand-ins, with a data folder of its own.
+    // The page as the desktop app builds it, with the stand-ins and a data folder of its own.
     internal sealed class Page : IDisposable
     {
         private readonly IContainer container;
@@ -24,7 +22,7 @@ namespace DeepL.Tests
 
         public Page(string folder = null)
         {
-            // The test runner's context posts to the thread pool: the page's main thread is the test's own.
+            // The page's main thread is the test's own, not the runner's pool.
             SynchronizationContext.SetSynchronizationContext(null);
             Folder = folder ?? Directory.CreateTempSubdirectory().FullName;
             var builder = new ContainerBuilder();
@@ -37,6 +35,8 @@ namespace DeepL.Tests
 
         public T Get<T>() => container.Resolve<T>();
 
+        public void SignIn() => Login.SignIn(TeamStatus.Single, AccountProduct.Pro);
+
         public string File(string name, long size = 10)
         {
             var path = Path.Combine(Folder, name);
@@ -45,7 +45,15 @@ namespace DeepL.Tests
             return path;
         }
 
+        public ReadOnlyObservableCollection<PendingFileViewModel> PendingFiles => Get<IPendingFilesViewModel>().PendingFiles;
+
         public void Drop(params string[] paths) => Get<IEventAggregator>().Publish(new FileDropped(paths));
+
+        public void Translate(params string[] names)
+        {
+            Drop(names.Select(name => File(name)).ToArray());
+            Documents.TranslateCommand.Execute(null);
+        }
 
         public List<T> Record<T>()
         {
