@@ -84,7 +84,8 @@ namespace DeepL.Stubs
 
         public Task<Quotas> GetQuotas(CancellationToken token)
         {
-            var periodBegin = new DateTimeOffset(DateTimeOffset.Now.Year, DateTimeOffset.Now.Month, 1, 0, 0, 0, DateTimeOffset.Now.Offset);
+            var now = DateTimeOffset.Now;
+            var periodBegin = new DateTimeOffset(now.Year, now.Month, 1, 0, 0, 0, now.Offset);
             return Reach(() => new Quotas(TeamStatus,
                 new Quota(finishedDocuments, DocumentQuotaLimit),
                 new Quota(finishedDocuments, TeamDocumentQuotaLimit),
