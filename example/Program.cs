@@ -34,13 +34,15 @@ using (var container = builder.Build())
     var pendingFiles = container.Resolve<IPendingFilesViewModel>();
     var quota = container.Resolve<IDocumentTranslateQuotaViewModel>();
     var targetLanguage = container.Resolve<ISelectedTargetLanguageViewModel>();
-    targetLanguage.SelectedLanguage = targetLanguage.PossibleLanguages
-        .FirstOrDefault(language => string.Equals(language.Name, args[0], StringComparison.OrdinalIgnoreCase));
-    if (targetLanguage.SelectedLanguage is null)
+    var language = targetLanguage.PossibleLanguages
+        .FirstOrDefault(possibleLanguage => string.Equals(possibleLanguage.Name, args[0], StringComparison.OrdinalIgnoreCase));
+    if (language is null)
     {
-        Console.WriteLine($"Not a target language: {args[0]}. Offered: {string.Join(", ", targetLanguage.PossibleLanguages.Select(language => language.Name))}");
+        Console.WriteLine($"Not a target language: {args[0]}. Offered: {string.Join(", ", targetLanguage.PossibleLanguages.Select(possibleLanguage => possibleLanguage.Name))}");
         return 1;
     }
+
+    targetLanguage.SelectedLanguage = language;
 
     var paths = args.Skip(1).Select(Path.GetFullPath).ToArray();
     container.Resolve<IEventAggregator>().Publish(new FileDropped(paths.Where(File.Exists).ToArray()));
