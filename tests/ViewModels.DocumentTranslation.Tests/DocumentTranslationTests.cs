@@ -210,6 +210,7 @@ namespace DeepL.Tests
                 page.Service.FinishQueuedDocuments();
             }
 
+            File.WriteAllText(Path.Combine(folder, "data", "preferences.json"), "{");
             using var nextStart = new Page(folder);
             var document = nextStart.Documents.Documents.Single();
             Assert.Equal(Path.Combine(folder, "a en-GB.docx"), document.TargetFileName);

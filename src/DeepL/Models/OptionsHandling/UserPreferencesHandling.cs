@@ -33,7 +33,14 @@ namespace DeepL.Models.OptionsHandling
             path = Path.Combine(dataFolder, "preferences.json");
             if (File.Exists(path))
             {
-                values = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path));
+                try
+                {
+                    values = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path));
+                }
+                catch (JsonException)
+                {
+                    // An empty or cut off file: start with the defaults.
+                }
             }
         }
 
