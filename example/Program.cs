@@ -63,7 +63,7 @@ using (var container = builder.Build())
         Console.WriteLine($"{document.FileName} -> {document.TargetFileName}: {document.ProgressState}, button {document.ButtonState}, error '{document.ErrorMessage}'");
     }
 
-    SpinWait.SpinUntil(() => quota.DocumentQuotaUsed > 0, TimeSpan.FromSeconds(5));
+    SpinWait.SpinUntil(() => quota.DocumentQuotaUsed > 0 && quota.HasDocumentQuota, TimeSpan.FromSeconds(5));
     Console.WriteLine($"Document quota: {quota.DocumentQuotaUsed} of {quota.DocumentQuotaLimit} used, {quota.RemainingDocumentQuota} left");
 }
 
