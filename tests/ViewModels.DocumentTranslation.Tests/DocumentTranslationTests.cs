@@ -62,7 +62,7 @@ namespace DeepL.Tests
         public void ErrorMessageNamesTheErrorAndTheUsersLimits()
         {
             var login = new LoginFacadeStandIn();
-            var mapper = new DocumentTranslationErrorMessageMessageMapper(new Cultures(), login);
+            var mapper = new DocumentTranslationErrorMessageMapper(new Cultures(), login);
 
             Assert.Equal("", mapper.Map(Document(Status.Done)));
             Assert.Equal(string.Format(Texts.doctrans_error_extension_not_supported, ".odt"),

@@ -5,12 +5,12 @@ using DeepL.NativeApps.Windows.Texts;
 
 namespace DeepL.ViewModels.DocumentTranslation
 {
-	internal class DocumentTranslationErrorMessageMessageMapper : IDocumentTranslationErrorMessageMapper
+	internal class DocumentTranslationErrorMessageMapper : IDocumentTranslationErrorMessageMapper
 	{
 		private readonly ICultures cultures;
 		private readonly ILoginFacade loginFacade;
 
-		public DocumentTranslationErrorMessageMessageMapper(ICultures cultures, ILoginFacade loginFacade)
+		public DocumentTranslationErrorMessageMapper(ICultures cultures, ILoginFacade loginFacade)
 		{
 			this.cultures = cultures;
 			this.loginFacade = loginFacade;

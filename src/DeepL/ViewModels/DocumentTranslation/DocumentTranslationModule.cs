@@ -48,7 +48,7 @@ namespace DeepL.ViewModels.DocumentTranslation
 
             builder.RegisterType<DocumentTranslationButtonStateMapper>().As<IDocumentTranslationButtonStateMapper>();
             builder.RegisterType<DocumentTranslationProgressStateMapper>().As<IDocumentTranslationProgressStateMapper>();
-            builder.RegisterType<DocumentTranslationErrorMessageMessageMapper>().As<IDocumentTranslationErrorMessageMapper>();
+            builder.RegisterType<DocumentTranslationErrorMessageMapper>().As<IDocumentTranslationErrorMessageMapper>();
             builder.RegisterType<DocumentViewModel>();
             builder.RegisterType<GlossaryViewModel>();
             builder.RegisterType<GlossariesViewModel>().As<IGlossariesViewModel>().SingleInstance();
