@@ -58,7 +58,7 @@ namespace DeepL.ViewModels.DocumentTranslation
         private bool isLoading;
 
         public ReadOnlyObservableCollection<DocumentViewModel> Documents { get; }
-        public int TryDeepLProDays => 30;
+        public int TryDeepLProDays => Constants.TryDeepLProDays;
         public ICommand TranslateCommand { get; }
         public ICommand TryDeepLProCommand { get; }
         public ICommand UpgradeDeepLProSubscriptionCommand { get; }
@@ -265,7 +265,7 @@ namespace DeepL.ViewModels.DocumentTranslation
             }
             else
             {
-                document.Status = Models.DocumentTranslation.DocumentStatuses.Failed(
+                document.Status = DocumentStatuses.Failed(
                     errorMessage: string.Empty,
                     details: string.Empty,
                     kind: FileReadingFailed,
@@ -289,12 +289,11 @@ namespace DeepL.ViewModels.DocumentTranslation
             }
 
             var targetLanguage = selectedTargetLanguageViewModel.SelectedLanguage.CultureInfo;
-            var formality = (DocTransFormalityViewModel)
-                ((loginFacade.CurrentUser.IsLoggedIn && selectedTargetLanguageViewModel.SelectedLanguage.IsSupportingFormality)
+            var formality = (loginFacade.CurrentUser.IsLoggedIn && selectedTargetLanguageViewModel.SelectedLanguage.IsSupportingFormality)
                     ? formalitiesViewModel.SelectedFormality
-                    : DocTransFormalityViewModel.Default);
+                    : DocTransFormalityViewModel.Default;
 
-            var docs = new Dictionary<Models.DocumentTranslation.Document, PendingFileViewModel>();
+            var docs = new Dictionary<Document, PendingFileViewModel>();
             foreach (var pendingFileViewModel in pendingFileViewModels)
             {
 
@@ -302,7 +301,7 @@ namespace DeepL.ViewModels.DocumentTranslation
                     ? pendingFileViewModel.Directory
                     : selectedTargetFolder;
                 var fileName = DocumentTranslationHelper.DetermineUnusedFileName(fileSystem, directory, pendingFileViewModel.FullFilename, targetLanguage);
-                var document = new Models.DocumentTranslation.Document(
+                var document = new Document(
                     pendingFileViewModel.FullFilename,
                     targetLanguage,
                     dateTime?.UtcNow ?? DateTimeOffset.Now,
@@ -325,7 +324,7 @@ namespace DeepL.ViewModels.DocumentTranslation
             SendDocumentTranslationStatistics(addedDocuments);
         }
 
-        private void SendDocumentTranslationStatistics(IList<Models.DocumentTranslation.Document> addedDocuments)
+        private void SendDocumentTranslationStatistics(IList<Document> addedDocuments)
         {
             if (addedDocuments.Any())
             {
@@ -348,7 +347,7 @@ namespace DeepL.ViewModels.DocumentTranslation
 
                 events.Publish(new DocumentTranslationAmountStatistic(
                     ViewOpenedKind.MainWindow,
-                    addedDocuments.Count()));
+                    addedDocuments.Count));
             }
         }
 
@@ -405,7 +404,7 @@ namespace DeepL.ViewModels.DocumentTranslation
                 .DisposeLaterBy(disposables);
         }
 
-        private void SaveDocumentsAsync()
+        private void SaveDocuments()
         {
             savedDocumentTranslationsHandling.SaveDocumentsAsync(documentScheduler.Documents.ToList())
                 .ConfigureAwait(false).GetAwaiter().GetResult();
@@ -413,7 +412,7 @@ namespace DeepL.ViewModels.DocumentTranslation
 
         public void Dispose()
         {
-            SaveDocumentsAsync();
+            SaveDocuments();
             disposables.Dispose();
         }
     }

@@ -5,7 +5,7 @@ namespace DeepL.ViewModels.DocumentTranslation
 {
     internal class DocumentTranslationButtonStateMapper : IDocumentTranslationButtonStateMapper
     {
-        public DocumentTranslationButtonState Map(Models.DocumentTranslation.Document document)
+        public DocumentTranslationButtonState Map(Document document)
         {
             return document.Status.Status switch
             {
