@@ -19,19 +19,17 @@ namespace DeepL.ViewModels.DocumentTranslation
 			string extension = Path.GetExtension(sourceFileName);
 			string fileName = Path.GetFileNameWithoutExtension(sourceFileName) + " " + targetLanguage.Name;
 
-			string resultBeforeExtension = destinationFolder;
-
 			if (!fileName.IsValidFileName() || string.IsNullOrWhiteSpace(extension))
 				throw new ArgumentException($"Filename {sourceFileName} is not valid");
 
 			string currentResult = fileName;
-			string result = Path.Combine(resultBeforeExtension, currentResult) + extension;
+			string result = Path.Combine(destinationFolder, currentResult) + extension;
 			int count = 1;
 
 			while (fileSystem.IsFileExists(result))
 			{
 				currentResult = GetModifiedFileName(currentResult, count++);
-				result = Path.Combine(resultBeforeExtension, currentResult) + extension;
+				result = Path.Combine(destinationFolder, currentResult) + extension;
 			}
 
 			return result;
