@@ -38,103 +38,103 @@ namespace DeepL.ViewModels.DocumentTranslation.Quota
 
         public long DocumentQuotaUsed
         {
-            get => this.documentQuotaUsed;
+            get => documentQuotaUsed;
             set
             {
-                if (!this.SetAndRaisePropertyChanged<long>(ref this.documentQuotaUsed, value, nameof(DocumentQuotaUsed)))
+                if (!SetAndRaisePropertyChanged(ref documentQuotaUsed, value, nameof(DocumentQuotaUsed)))
                     return;
-                this.RaisePropertyChanged("IsDocumentQuotaReached");
-                this.RaisePropertyChanged("HasDocumentQuota");
-                this.RaisePropertyChanged("ShowQuotas");
+                RaisePropertyChanged(nameof(IsDocumentQuotaReached));
+                RaisePropertyChanged(nameof(HasDocumentQuota));
+                RaisePropertyChanged(nameof(ShowQuotas));
             }
         }
 
         public long DocumentQuotaLimit
         {
-            get => this.documentQuotaLimit;
+            get => documentQuotaLimit;
             set
             {
-                if (!this.SetAndRaisePropertyChanged<long>(ref this.documentQuotaLimit, value, nameof(DocumentQuotaLimit)))
+                if (!SetAndRaisePropertyChanged(ref documentQuotaLimit, value, nameof(DocumentQuotaLimit)))
                     return;
-                this.RaisePropertyChanged("IsDocumentQuotaReached");
-                this.RaisePropertyChanged("HasDocumentQuota");
-                this.RaisePropertyChanged("ShowQuotas");
+                RaisePropertyChanged(nameof(IsDocumentQuotaReached));
+                RaisePropertyChanged(nameof(HasDocumentQuota));
+                RaisePropertyChanged(nameof(ShowQuotas));
             }
         }
 
-        public long RemainingDocumentQuota => this.DocumentQuotaLimit - this.documentQuotaUsed;
+        public long RemainingDocumentQuota => DocumentQuotaLimit - documentQuotaUsed;
 
         public long TeamDocumentQuotaUsed
         {
-            get => this.teamDocumentQuotaUsed;
+            get => teamDocumentQuotaUsed;
             set
             {
-                this.SetAndRaisePropertyChanged<long>(ref this.teamDocumentQuotaUsed, value, nameof(TeamDocumentQuotaUsed));
+                SetAndRaisePropertyChanged(ref teamDocumentQuotaUsed, value, nameof(TeamDocumentQuotaUsed));
             }
         }
 
         public long TeamDocumentQuotaLimit
         {
-            get => this.teamDocumentQuotaLimit;
+            get => teamDocumentQuotaLimit;
             set
             {
-                this.SetAndRaisePropertyChanged<long>(ref this.teamDocumentQuotaLimit, value, nameof(TeamDocumentQuotaLimit));
+                SetAndRaisePropertyChanged(ref teamDocumentQuotaLimit, value, nameof(TeamDocumentQuotaLimit));
             }
         }
 
         public bool IsTeamMaster
         {
-            get => this.isTeamMaster;
+            get => isTeamMaster;
             private set
             {
-                this.SetAndRaisePropertyChanged<bool>(ref this.isTeamMaster, value, nameof(IsTeamMaster));
+                SetAndRaisePropertyChanged(ref isTeamMaster, value, nameof(IsTeamMaster));
             }
         }
 
         public string BillingPeriodRangeText => string.Format(
           Texts.doctrans_billing_current,
-          this.BillingPeriodBegin.Date.ToShortDateString(),
-          this.BillingPeriodEnd.Date.ToShortDateString());
+          BillingPeriodBegin.Date.ToShortDateString(),
+          BillingPeriodEnd.Date.ToShortDateString());
 
         public DateTimeOffset BillingPeriodBegin
         {
-            get => this.billingPeriodBegin;
+            get => billingPeriodBegin;
             private set
             {
-                if (!this.SetAndRaisePropertyChanged<DateTimeOffset>(ref this.billingPeriodBegin, value, nameof(BillingPeriodBegin)))
+                if (!SetAndRaisePropertyChanged(ref billingPeriodBegin, value, nameof(BillingPeriodBegin)))
                     return;
-                this.RaisePropertyChanged("BillingPeriodRangeText");
+                RaisePropertyChanged(nameof(BillingPeriodRangeText));
             }
         }
 
         public DateTimeOffset BillingPeriodEnd
         {
-            get => this.billingPeriodEnd;
+            get => billingPeriodEnd;
             private set
             {
-                if (!this.SetAndRaisePropertyChanged<DateTimeOffset>(ref this.billingPeriodEnd, value, nameof(BillingPeriodEnd)))
+                if (!SetAndRaisePropertyChanged(ref billingPeriodEnd, value, nameof(BillingPeriodEnd)))
                     return;
-                this.RaisePropertyChanged("BillingPeriodRangeText");
+                RaisePropertyChanged(nameof(BillingPeriodRangeText));
             }
         }
 
         public bool IsDocumentQuotaReached
         {
-            get => this.HasDocumentQuota && this.DocumentQuotaUsed >= this.DocumentQuotaLimit;
+            get => HasDocumentQuota && DocumentQuotaUsed >= DocumentQuotaLimit;
         }
 
-        public bool HasDocumentQuota => this.DocumentQuotaLimit >= 1L;
+        public bool HasDocumentQuota => DocumentQuotaLimit >= 1L;
 
-        public bool ShowQuotas => this.HasDocumentQuota && this.IsLoggedIn;
+        public bool ShowQuotas => HasDocumentQuota && IsLoggedIn;
 
         public bool IsLoggedIn
         {
-            get => this.isLoggedIn;
+            get => isLoggedIn;
             private set
             {
-                if (!this.SetAndRaisePropertyChanged<bool>(ref this.isLoggedIn, value, nameof(IsLoggedIn)))
+                if (!SetAndRaisePropertyChanged(ref isLoggedIn, value, nameof(IsLoggedIn)))
                     return;
-                this.RaisePropertyChanged("ShowQuotas");
+                RaisePropertyChanged(nameof(ShowQuotas));
             }
         }
 
@@ -151,42 +151,41 @@ namespace DeepL.ViewModels.DocumentTranslation.Quota
             this.documentScheduler = documentScheduler;
             this.logger = logger;
             loginFacade.ObserveUserChanges
-                .Subscribe(change => this.IsLoggedIn = change.IsLoggedIn)
+                .Subscribe(change => IsLoggedIn = change.IsLoggedIn)
                 .DisposeLaterBy(compositeDisposable);
             DateTimeOffset now = dateTimeOffsetSource.Now;
-            this.billingPeriodBegin = now;
-            this.billingPeriodEnd = now;
-            this.quotaUpdates
-                .Throttle(DocumentTranslateQuotaViewModel.quotaDelay, haveBackgroundScheduler.BackgroundScheduler)
-                .SelectMany<bool, Quotas>(new Func<bool, Task<Quotas>>(this.LoadQuotas))
+            billingPeriodBegin = now;
+            billingPeriodEnd = now;
+            quotaUpdates
+                .Throttle(quotaDelay, haveBackgroundScheduler.BackgroundScheduler)
+                .SelectMany(LoadQuotas)
                 .ObserveOn(haveMainScheduler.MainScheduler)
                 .Subscribe(quotas =>
                 {
-                    this.IsTeamMaster = quotas.TeamStatus == TeamStatus.Team;
-                    this.DocumentQuotaUsed = quotas.DocumentQuota.Count;
-                    this.DocumentQuotaLimit = quotas.DocumentQuota.Limit;
-                    this.TeamDocumentQuotaUsed = quotas.TeamDocumentQuota.Count;
-                    this.TeamDocumentQuotaLimit = quotas.TeamDocumentQuota.Limit;
-                    this.BillingPeriodBegin = quotas.Interval.Begin;
-                    this.BillingPeriodEnd = quotas.Interval.End;
+                    IsTeamMaster = quotas.TeamStatus == TeamStatus.Team;
+                    DocumentQuotaUsed = quotas.DocumentQuota.Count;
+                    DocumentQuotaLimit = quotas.DocumentQuota.Limit;
+                    TeamDocumentQuotaUsed = quotas.TeamDocumentQuota.Count;
+                    TeamDocumentQuotaLimit = quotas.TeamDocumentQuota.Limit;
+                    BillingPeriodBegin = quotas.Interval.Begin;
+                    BillingPeriodEnd = quotas.Interval.End;
                  }).DisposeLaterBy(compositeDisposable);
-            loginFacade.ObserveUserChanges.Subscribe(change => this.quotaUpdates.OnNext(change.IsLoggedIn)).DisposeLaterBy(compositeDisposable);
-            events.Observe<DocumentTranslationCompleted>().Merge<Message>(events.Observe<DocumentTranslateFile>()).Subscribe(_ => quotaUpdates.OnNext(this.isLoggedIn)).DisposeLaterBy(compositeDisposable);
+            loginFacade.ObserveUserChanges.Subscribe(change => quotaUpdates.OnNext(change.IsLoggedIn)).DisposeLaterBy(compositeDisposable);
+            events.Observe<DocumentTranslationCompleted>().Merge<Message>(events.Observe<DocumentTranslateFile>()).Subscribe(_ => quotaUpdates.OnNext(isLoggedIn)).DisposeLaterBy(compositeDisposable);
         }
 
         private async Task<Quotas> LoadQuotas(bool loggedIn)
         {
             if (!loggedIn)
                 return Quotas.Empty;
-            int timeout = Convert.ToInt32(DocumentTranslateQuotaViewModel.quotaTimeout.TotalMilliseconds);
             try
             {
-                using (var cancel = new CancellationTokenSource(timeout))
-                    return await this.documentScheduler.GetQuotas(cancel.Token);
+                using (var cancel = new CancellationTokenSource(quotaTimeout))
+                    return await documentScheduler.GetQuotas(cancel.Token);
             }
             catch (Exception ex)
             {
-                this.logger.Warning("Exception during retrieving quotas: {Exception}", ex);
+                logger.Warning("Exception during retrieving quotas: {Exception}", ex);
                 return Quotas.Empty;
             }
         }
