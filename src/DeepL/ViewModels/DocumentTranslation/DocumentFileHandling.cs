@@ -180,10 +180,10 @@ namespace DeepL.ViewModels.DocumentTranslation
         {
             return files
                    .Select(file => (file, extension: FileExtensions.GetExtension(file)))
-                   .Select(u => (u, maxSizeInBytes: u.extension.GetMaxAllowedFileSizeForUploadMiB(isLoggedIn) * 1024 * 1024))
-                   .Select(u => (u, currentSizeBytes: fileSystem.DetermineFileSizeBytes(u.u.file)))
-                   .Where(u => u.currentSizeBytes > u.u.maxSizeInBytes)
-                   .Select(u => u.u.u.file)
+                   .Select(fileWithExtension => (fileWithExtension, maxSizeInBytes: fileWithExtension.extension.GetMaxAllowedFileSizeForUploadMiB(isLoggedIn) * 1024 * 1024))
+                   .Select(fileWithLimit => (fileWithLimit, currentSizeBytes: fileSystem.DetermineFileSizeBytes(fileWithLimit.fileWithExtension.file)))
+                   .Where(fileWithSize => fileWithSize.currentSizeBytes > fileWithSize.fileWithLimit.maxSizeInBytes)
+                   .Select(fileWithSize => fileWithSize.fileWithLimit.fileWithExtension.file)
                    .ToList();
         }
 
