@@ -284,14 +284,14 @@ namespace DeepL.Tests
             var quota = page.Get<IDocumentTranslateQuotaViewModel>();
             (page.Service.DocumentQuotaLimit, page.Service.TeamDocumentQuotaLimit, page.Service.TeamStatus) = (2, 20, TeamStatus.Team);
             page.Login.SignIn(TeamStatus.Team, AccountProduct.Pro);
-            Page.WaitFor(() => quota.ShowQuotas);
+            Page.WaitFor(() => quota.ShowQuotas && quota.TeamDocumentQuotaLimit > 0);
             Assert.Equal((0, 2, 2, 20), (quota.DocumentQuotaUsed, quota.DocumentQuotaLimit, quota.RemainingDocumentQuota, quota.TeamDocumentQuotaLimit));
             Assert.True(quota.IsTeamMaster);
             Assert.StartsWith("Current billing period: ", quota.BillingPeriodRangeText);
 
             page.Translate("a.docx", "b.docx");
             page.Service.FinishQueuedDocuments();
-            Page.WaitFor(() => quota.IsDocumentQuotaReached);
+            Page.WaitFor(() => quota.IsDocumentQuotaReached && quota.TeamDocumentQuotaUsed > 0);
             Assert.Equal((2, 0, 2), (quota.DocumentQuotaUsed, quota.RemainingDocumentQuota, quota.TeamDocumentQuotaUsed));
 
             page.Service.IsUnreachable = true;
